@@ -163,12 +163,12 @@ public class Card : MonoBehaviour
     }
 
     /// <summary>
-    /// Draw sound only for Deck to Hand, discard sound only when leaving hand or field. lastState
+    /// Draw sound only for DrawPile to Hand, discard sound only when leaving hand or field. lastState
     /// changes only when one of these sounds plays.
     /// </summary>
     void HandleAudioStates()
     {
-        if (lastState == CardState.Deck && cardState == CardState.Hand)
+        if (lastState == CardState.DrawPile && cardState == CardState.Hand)
         {
             source.clip = drawClip;
             source.Play();

@@ -17,7 +17,8 @@ public enum CardName
     PileOfMoldyGrapes,
     Deer,
     AlphabetSoup,
-    BreadWinner
+    BreadWinner,
+    BasicGuy
 }
 
 public enum CardState

@@ -114,9 +114,3 @@ public class GameController : MonoBehaviour
         Application.Quit();
     }
 }
-
-public enum GameState
-{
-    Playing,
-    GameOver
-}
