@@ -153,12 +153,7 @@ public static class Host
             text.AppendLine($"description at {Pixels(CardController.instance.cardDescriptionGO.position)}: {CardController.instance.cardDescriptionText.text}");
         var menu = SettingsMenu.instance;
         text.AppendLine($"menu: {(menu.GetComponent<Animator>().GetBool("isOpen") ? "open" : "closed")}, hard mode {OnOff(menu.hardModeToggle)}, trade attacks {OnOff(menu.tradeAttacksToggle)}, volume {menu.ambientSource.volume:F2}");
-        var profile = PostControls.instance.volume.profile;
-        profile.TryGetSettings(out Vignette vignette);
-        profile.TryGetSettings(out ChromaticAberration aberration);
-        profile.TryGetSettings(out DepthOfField depthOfField);
-        var shake = CameraController.instance.cam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain;
-        text.AppendLine($"screen: vignette {vignette.intensity.value:F2}, aberration {aberration.intensity.value:F2}, shake {shake:F2}, depth of field {(depthOfField.enabled.overrideState ? "on" : "off")}");
+        text.AppendLine($"screen: vignette {Effect<Vignette>().intensity.value:F2}, aberration {Effect<ChromaticAberration>().intensity.value:F2}, shake {Shake():F2}, depth of field {(Effect<DepthOfField>().enabled.overrideState ? "on" : "off")}");
         var hands = Scene.handController;
         text.AppendLine($"ambience: light {Scene.flicker.GetComponent<Light>().intensity:F2}, cursor {(Cursor.visible ? "shown" : "hidden")}, hand at {Pixels(hands.hand.position)}, arm {hands.line.rectTransform.sizeDelta.x:F0} px");
         if (GameController.instance.gameWinScreen.activeSelf)
@@ -167,6 +162,14 @@ public static class Host
             text.AppendLine("game over screen");
         return text.ToString().TrimEnd();
     }
+
+    public static T Effect<T>() where T : PostProcessEffectSettings
+    {
+        PostControls.instance.volume.profile.TryGetSettings(out T settings);
+        return settings;
+    }
+
+    public static float Shake() => CameraController.instance.cam.GetCinemachineComponent<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain;
 
     static void AppendCard(StringBuilder text, string prefix, Card card)
     {

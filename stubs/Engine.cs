@@ -124,8 +124,6 @@ namespace UnityEngine
             return component;
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public T GetComponentInChildren<T>()
@@ -256,7 +254,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears time, input and the quit flag.</summary>
         public static void Reset()
         {
-            foreach (var gameObject in GameObject.all)
+            foreach (var gameObject in GameObject.all.ToList())
                 MarkDestroyed(gameObject);
             GameObject.all.Clear();
             pendingDestroys.Clear();
@@ -397,7 +395,7 @@ namespace UnityEngine
 
         internal static void Resume(Coroutine coroutine)
         {
-            if (!coroutine.routine.MoveNext())
+            if (!Guard(() => coroutine.routine.MoveNext()))
                 return;
             coroutine.frame = frameCount;
             coroutine.resumeAt = Time.time + (coroutine.routine.Current is WaitForSeconds wait ? wait.seconds : 0);
@@ -409,14 +407,20 @@ namespace UnityEngine
             var key = (component.GetType(), message);
             if (!methods.TryGetValue(key, out var method))
                 methods[key] = method = key.Item1.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+            Guard(() => method?.Invoke(component, null) != null);
+        }
+
+        // As in Unity, a script's exception is logged and the loop goes on.
+        static bool Guard(Func<bool> call)
+        {
             try
             {
-                method?.Invoke(component, null);
+                return call();
             }
-            catch (TargetInvocationException e)
+            catch (Exception e)
             {
-                // As in Unity, a script's exception is logged and the loop goes on.
-                Console.Error.WriteLine(e.InnerException);
+                Console.Error.WriteLine(e is TargetInvocationException ? e.InnerException : e);
+                return false;
             }
         }
     }

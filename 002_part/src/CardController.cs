@@ -131,7 +131,6 @@ public class CardController : MonoBehaviour
     /// </summary>
     public void ShuffleDeck()
     {
-        drawPile.Clear();
         for (int i = 0; i < cardsInHand.Length; i++)
         {
             if (cardsInHand[i])
