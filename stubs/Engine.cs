@@ -77,7 +77,7 @@ namespace UnityEngine
         static object Remap(object value, Dictionary<Object, Object> map) =>
             value is Object o && map.TryGetValue(o, out var clone) ? clone : value;
 
-        public static void Destroy(Object obj, float t = 0)
+        public static void Destroy(GameObject obj, float t = 0)
         {
             Engine.pendingDestroys.Add((obj, Time.time + t));
         }
@@ -245,7 +245,7 @@ namespace UnityEngine
     /// <summary>The host's side of the player loop: it calls Frame once a frame.</summary>
     public static class Engine
     {
-        internal static readonly List<(Object obj, float time)> pendingDestroys = new List<(Object, float)>();
+        internal static readonly List<(GameObject gameObject, float time)> pendingDestroys = new List<(GameObject, float)>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static int frameCount;
@@ -302,16 +302,8 @@ namespace UnityEngine
             foreach (var due in pendingDestroys.Where(p => p.time <= Time.time).ToList())
             {
                 pendingDestroys.Remove(due);
-                if (due.obj is GameObject gameObject)
-                {
-                    gameObject.transform.parent = null;
-                    MarkDestroyed(gameObject);
-                }
-                else if (due.obj is Component component)
-                {
-                    component.destroyed = true;
-                    component.gameObject.components.Remove(component);
-                }
+                due.gameObject.transform.parent = null;
+                MarkDestroyed(due.gameObject);
             }
 
             Input.lastMouseButton = Input.mouseButton;
