@@ -129,12 +129,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             var found = GetComponent<T>();
-            foreach (var child in transform.children)
-            {
-                if (found != null)
-                    break;
-                found = child.gameObject.GetComponentInChildren<T>();
-            }
+            for (int i = 0; found == null && i < transform.childCount; i++)
+                found = transform.GetChild(i).gameObject.GetComponentInChildren<T>();
             return found;
         }
 

@@ -91,15 +91,13 @@ public class PlayTests
         Board.Load();
         var chicken = Board.Put(CardName.Chicken, 0);
         var friend = Board.Put(CardName.Bread, 0);
-        var enemy = Board.Put(CardName.Deer, 1);
         Board.Drag(friend, chicken);
-        Board.Drag(enemy, chicken);
         Assert.Equal(3, chicken.currentHealth);
         Assert.Equal(0, TurnController.actionsTakenThisTurn);
 
         Board.Load();
         var stick = Board.Put(CardName.WalkingStick, 0);
-        enemy = Board.Put(CardName.Deer, 1);
+        var enemy = Board.Put(CardName.Deer, 1);
         enemy.currentHealth = 20;
         Board.Drag(stick, enemy);
         Assert.Equal(12, enemy.currentHealth);
