@@ -17,6 +17,10 @@ public class PlayTests
         Assert.Same(Board.Area(0), card.transform.parent);
         Assert.Equal(1, TurnController.actionsTakenThisTurn);
         Assert.True(Vector3.Distance(Board.Area(0).position, card.transform.position) < 0.01f);
+
+        Board.Area(0).position += new Vector3(1, 0);
+        Host.Frames(1);
+        Assert.True(Vector3.Distance(Board.Area(0).position, card.transform.position) < 0.01f);
     }
 
     [Fact]
@@ -58,6 +62,14 @@ public class PlayTests
             friend.currentHealth = 1;
         Board.Take(CardName.Lipstick).OnFieldPlacement();
         Assert.Equal(new[] { 1, 3 }, friends.Select(f => f.currentHealth).OrderBy(h => h));
+
+        var badFriends = new[] { Board.Put(CardName.Bread, 1), Board.Put(CardName.Bread, 1) };
+        foreach (var friend in badFriends)
+            (friend.damage, friend.currentHealth) = (5, 2);
+        var lipstick = Board.Take(CardName.Lipstick);
+        lipstick.activeSide = 1;
+        lipstick.OnFieldPlacement();
+        Assert.Equal(new[] { 2, 5 }, badFriends.Select(f => f.currentHealth).OrderBy(h => h));
 
         foreach (var friend in friends)
             friend.currentDamage = 5;

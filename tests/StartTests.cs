@@ -12,6 +12,7 @@ public class StartTests
         var card = Board.InHand(0);
         Assert.NotNull(card);
         Assert.Equal(CardState.Hand, card.cardState);
+        Assert.Equal(29, CardController.drawPile.Count);
         for (int slot = 1; slot < 5; slot++)
             Assert.Null(Board.InHand(slot));
         var arrow = CardController.instance.helpArrow.transform;

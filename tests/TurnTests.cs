@@ -8,7 +8,7 @@ public class TurnTests
     static int CardsInHand() => Enumerable.Range(0, 5).Count(i => Board.InHand(i) != null);
 
     [Fact]
-    public void TwoActionsHandTheTurnToTheOtherSide()
+    public void TwoActionsHandTheTurnToTheOtherSideAndDropAHeldCard()
     {
         Board.Load();
         Board.Drag(Board.InHand(0), Board.Area(0));
@@ -16,11 +16,17 @@ public class TurnTests
         var points = TurnController.instance.actionPoints;
         Assert.False(points[0].GetChild(0).gameObject.activeSelf);
         Assert.True(points[1].GetChild(0).gameObject.activeSelf);
-        Board.Drag(Board.InHand(1), Board.Area(0));
+        var held = Board.InHand(1);
+        Board.Drag(held, Board.Area(0));
         var card = Board.InHand(2);
         card.damage = 2;
         card.health = 5;
+        var position = Board.OnScreen(held);
+        Host.Hover(position.x, position.y, Host.FrameTime);
+        Input.mouseButton = true;
         Host.Frames(1);
+        Input.mouseButton = false;
+        Host.Hover(960, 900, 0.2f);
 
         Assert.Equal(1, TurnController.activeSide);
         Assert.True(points[1].GetChild(0).gameObject.activeSelf);
@@ -29,6 +35,8 @@ public class TurnTests
         Assert.False(card.GetComponent<Animator>().GetBool("showingFront"));
         Assert.Equal((5, 2), (card.currentDamage, card.currentHealth));
         Assert.True(Host.Effect<Vignette>().intensity.value > 0.3f);
+        Assert.True(held.GetComponent<Collider2D>().enabled);
+        Assert.True(Board.OnScreen(held).y < 800);
     }
 
     [Fact]

@@ -206,10 +206,12 @@ public class Card : MonoBehaviour
         {
             if (dragging)
             {
-                // Releasing during the other side's turn only drops the held reference.
+                // Releasing during the other side's turn drops the card without acting.
                 if (CardController.heldCard == this && TurnController.activeSide != activeSide)
                 {
                     CardController.heldCard = null;
+                    col.enabled = true;
+                    dragging = false;
                     return;
                 }
 
@@ -458,8 +460,9 @@ public class Card : MonoBehaviour
                 if (target4 == null)
                     break;
 
-                // Lipstick restores a friendly card to its base health.
-                target4.Heal(target4.health - target4.currentHealth);
+                // Lipstick restores a friendly card to its base health for its side, swapped and
+                // doubled in hard mode on side 1 as in hand.
+                target4.Heal((target4.activeSide == 0 ? target4.health : SettingsMenu.hardModeOn ? target4.damage * 2 : target4.damage) - target4.currentHealth);
                 break;
             case CardName.WindChimes:
 

@@ -118,10 +118,10 @@ public class CardController : MonoBehaviour
             cardsInHand[i].cardState = CardState.Hand;
         }
 
-        if (drawPile.Count - 5 <= 0)
+        if (drawPile.Count - (help ? 1 : 5) <= 0)
             drawPile.Clear();
         else
-            drawPile.RemoveRange(drawPile.Count - 5, 5);
+            drawPile.RemoveRange(drawPile.Count - (help ? 1 : 5), help ? 1 : 5);
     }
 
     /// <summary>

@@ -12,9 +12,9 @@ public class PlayArea : MonoBehaviour
     {
         outlineIndicator.SetActive(side == TurnController.activeSide && CardController.heldCard != null && CardController.heldCard.cardState == CardState.Hand);
 
-        // Cards are centred on the area. For an area at x 0 with spacing 1 and three cards,
-        // startingX is -1, giving slots at -1, 0 and 1.
-        startingX = transform.position.x - spacing * (transform.childCount / 2f) + spacing / 2;
+        // Cards are centred on the area. For spacing 1 and three cards, startingX is -1, giving
+        // slots at -1, 0 and 1 from the area's position.
+        startingX = -spacing * (transform.childCount / 2f) + spacing / 2;
         for (int i = 0; i < transform.childCount; i++)
         {
             var card = transform.GetChild(i).GetComponent<Card>();

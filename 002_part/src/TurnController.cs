@@ -48,8 +48,8 @@ public class TurnController : MonoBehaviour
         {
             ChangePlayer();
         }
-        // Runs once per change in the action count, so each action spawns one burst; the first
-        // uses point 0, every later one point 1, each destroyed after 5 seconds.
+        // Runs once per change in the action count, so each action spawns one burst and the reset
+        // none; the first uses point 0, the second point 1, each destroyed after 5 seconds.
         if (lastActionsTaken != actionsTakenThisTurn)
         {
             lastActionsTaken = actionsTakenThisTurn;
@@ -58,7 +58,7 @@ public class TurnController : MonoBehaviour
             {
                 Destroy(Instantiate(actionPointBurst, actionPoints[0].position, Quaternion.identity), 5);
             }
-            else Destroy(Instantiate(actionPointBurst, actionPoints[1].position, Quaternion.identity), 5);
+            else if (actionsTakenThisTurn > 1) Destroy(Instantiate(actionPointBurst, actionPoints[1].position, Quaternion.identity), 5);
         }
 
         for(int i = 0; i < actionPoints.Length; i++)
