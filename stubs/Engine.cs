@@ -252,7 +252,6 @@ namespace UnityEngine
         {
             foreach (var gameObject in GameObject.all.ToList())
                 MarkDestroyed(gameObject);
-            GameObject.all.Clear();
             pendingDestroys.Clear();
             coroutines.Clear();
             hovered = null;
@@ -272,7 +271,7 @@ namespace UnityEngine
 
             foreach (var component in Running())
             {
-                if (!component.started && Runs(component))
+                if (!component.started)
                 {
                     component.started = true;
                     Send(component, "Start");
@@ -356,11 +355,12 @@ namespace UnityEngine
         {
             foreach (var component in Running())
             {
-                if (component.started && Runs(component))
+                if (component.started)
                     Send(component, message);
             }
         }
 
+        // Each component is checked as the loop reaches it, so one stopped earlier in the pass is skipped.
         internal static IEnumerable<Component> Running() =>
             GameObject.all.ToList().SelectMany(g => g.components.ToList()).Where(Runs);
 
