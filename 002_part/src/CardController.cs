@@ -118,10 +118,11 @@ public class CardController : MonoBehaviour
             cardsInHand[i].cardState = CardState.Hand;
         }
 
-        if (drawPile.Count - (help ? 1 : 5) <= 0)
+        int drawn = help ? 1 : 5;
+        if (drawPile.Count - drawn <= 0)
             drawPile.Clear();
         else
-            drawPile.RemoveRange(drawPile.Count - (help ? 1 : 5), help ? 1 : 5);
+            drawPile.RemoveRange(drawPile.Count - drawn, drawn);
     }
 
     /// <summary>
