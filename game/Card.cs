@@ -472,9 +472,8 @@ public class Card : MonoBehaviour
 
                 // WindChimes swaps current health and damage: 2/5 becomes 5/2.
                 int tempHealth = target5.currentHealth;
-                int tempDamage = target5.currentDamage;
 
-                target5.currentHealth = tempDamage;
+                target5.currentHealth = target5.currentDamage;
                 target5.currentDamage = tempHealth;
                 break;
             default:
